@@ -128,7 +128,7 @@ namespace BrabeLor
         {
             try
             {
-                this.SplitStatusControl.HideProgressBar(this.m_objCompareTable, this.m_destFolderPath + "ComparePST.csv");
+                this.SplitStatusControl.HideProgressBar(this.m_objCompareTable, this.destFolderPath + @"\ComparePST.csv");
             }
             catch (Exception exception)
             {
@@ -339,14 +339,14 @@ namespace BrabeLor
                     Application.DoEvents();
                     FileInfo info = new FileInfo(str4);
                     // The existence check and the PST creation share a lock, so two threads cannot
-                    // pick the same free name. The suffix is appended cumulatively: "X" becomes
-                    // "X1", then "X12", and so on.
+                    // pick the same free name. Each try is the base name, state.parentText, plus
+                    // its number: "X" becomes "X1", then "X2", and so on.
                     lock (this)
                     {
                         num2 = 1;
                         while (info.Exists)
                         {
-                            defaultStoreName = defaultStoreName + num2++.ToString();
+                            defaultStoreName = state.parentText + num2++.ToString();
                             str4 = this.destFolderPath + @"\" + defaultStoreName + ".pst";
                             info = new FileInfo(str4);
                         }

@@ -1,0 +1,7 @@
+namespace BrabeLor
+{
+    /// <summary>SplitByFolder creates one and calls nothing on it.</summary>
+    internal class UtilFunctions
+    {
+    }
+}
