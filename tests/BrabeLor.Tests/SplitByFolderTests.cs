@@ -49,7 +49,7 @@ namespace BrabeLor.Tests
                 + "<folder name=\"Sub\" type=\"0\">" + Item("e", 4) + Item("f", 4) + "</folder></folder>", 10);
 
             string[][] parts = Enumerable.Range(1, 3).Select(n => this.Read("PrinoVex_SplitPST_Big_" + n).IPMRootFolder).Select(root => Folder(root, "Big"))
-                .Select(big => Subjects(big).Concat(big.Folders.Cast<RDOFolder>().SelectMany(Subjects)).ToArray()).ToArray();
+                .Select(big => this.Subjects(big).Concat(big.Folders.Cast<RDOFolder>().SelectMany(this.Subjects)).ToArray()).ToArray();
             Assert.Equal(new[] { "a", "b" }, parts[0]);
             Assert.Equal(new[] { "c", "d", "e" }, parts[1]);
             Assert.Equal(new[] { "f" }, parts[2]);
@@ -113,8 +113,8 @@ namespace BrabeLor.Tests
             this.Split("<folder name=\"A/B\" type=\"0\">" + Items(1) + "</folder><folder name=\"Big\" type=\"0\">" + Item("a", 8) + Item("b", 8) + "</folder>", 10);
 
             Assert.Equal(1, Folder(this.Read("PrinoVex_SplitPST_A_B").IPMRootFolder, "A/B").Items.Count);
-            Assert.Equal(new[] { "a" }, Subjects(Folder(this.Read("Split_Big_1").IPMRootFolder, "Big")));
-            Assert.Equal(new[] { "b" }, Subjects(Folder(this.Read("PrinoVex_SplitPST_Big_2").IPMRootFolder, "Big")));
+            Assert.Equal(new[] { "a" }, this.Subjects(Folder(this.Read("Split_Big_1").IPMRootFolder, "Big")));
+            Assert.Equal(new[] { "b" }, this.Subjects(Folder(this.Read("PrinoVex_SplitPST_Big_2").IPMRootFolder, "Big")));
             Assert.Equal(new[] { "1", "1" }, Cells(this.Report(), @"\\\Big", "Split_Big_1", "PrinoVex_SplitPST_Big_2"));
         }
 
@@ -134,9 +134,9 @@ namespace BrabeLor.Tests
             return parent.Folders.Cast<RDOFolder>().Single(f => f.Name == name);
         }
 
-        private static IEnumerable<string> Subjects(RDOFolder folder)
+        private IEnumerable<string> Subjects(RDOFolder folder)
         {
-            string path = Path.GetTempFileName();
+            string path = Path.Combine(this.dir, "item.msg");
             return Enumerable.Range(1, folder.Items.Count).Select(n =>
             {
                 folder.Items[n].SaveAs(path, 3);
