@@ -75,7 +75,7 @@ namespace Redemption
                 this.Name = (string)xml.Attribute("name");
                 this.format = (int)xml.Attribute("format");
                 this.IPMRootFolder = new RDOFolder2(this, this.Name, 0, root);
-                Read(xml, this.IPMRootFolder);
+                this.Read(xml, this.IPMRootFolder);
             }
             else
             {
