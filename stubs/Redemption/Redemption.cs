@@ -102,7 +102,7 @@ namespace Redemption
 
         private static IEnumerable<XElement> Write(RDOFolder folder)
         {
-            return folder.Items.List.Select(i => new XElement("item", new XAttribute("subject", i.Subject), i.Body))
+            return folder.Items.List.Select(i => i.Xml())
                 .Concat(folder.Folders.List.Select(f => new XElement("folder", new XAttribute("name", f.Name), new XAttribute("type", f.DefaultItemType), Write(f))));
         }
 
@@ -292,7 +292,7 @@ namespace Redemption
         /// <summary>Writes this item alone to a file.</summary>
         public void SaveAs(string path, int type)
         {
-            new XElement("item", new XAttribute("subject", this.Subject), this.Body).Save(path);
+            this.Xml().Save(path);
         }
 
         /// <summary>Reads the content of an item file written by SaveAs.</summary>
@@ -301,6 +301,12 @@ namespace Redemption
             XElement item = XElement.Load(path);
             this.Subject = (string)item.Attribute("subject");
             this.Body = item.Value;
+        }
+
+        /// <summary>The item as it stands in a store file and in a file of its own.</summary>
+        internal XElement Xml()
+        {
+            return new XElement("item", new XAttribute("subject", this.Subject), this.Body);
         }
 
         public void Save()
