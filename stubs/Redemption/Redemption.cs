@@ -180,15 +180,10 @@ namespace Redemption
         }
     }
 
-    public class Folders : IEnumerable
+    /// <summary>What Folders and Items share: a count and an indexer from 1.</summary>
+    public class RDOCollection<T>
     {
-        internal readonly List<RDOFolder> List = new List<RDOFolder>();
-        private readonly RDOFolder parent;
-
-        internal Folders(RDOFolder parent)
-        {
-            this.parent = parent;
-        }
+        internal readonly List<T> List = new List<T>();
 
         public int Count
         {
@@ -196,9 +191,19 @@ namespace Redemption
         }
 
         /// <summary>From 1 to Count.</summary>
-        public RDOFolder this[long index]
+        public T this[long index]
         {
             get { return this.List[(int)index - 1]; }
+        }
+    }
+
+    public class Folders : RDOCollection<RDOFolder>, IEnumerable
+    {
+        private readonly RDOFolder parent;
+
+        internal Folders(RDOFolder parent)
+        {
+            this.parent = parent;
         }
 
         /// <summary>Adds a folder; type is an Outlook folder number (6 mail, 9 calendar, 10 contacts, 11 journal, 12 notes, 13 tasks) or null for mail.</summary>
@@ -237,25 +242,13 @@ namespace Redemption
         }
     }
 
-    public class Items
+    public class Items : RDOCollection<RDOMail>
     {
-        internal readonly List<RDOMail> List = new List<RDOMail>();
         private readonly RDOFolder folder;
 
         internal Items(RDOFolder folder)
         {
             this.folder = folder;
-        }
-
-        public int Count
-        {
-            get { return this.List.Count; }
-        }
-
-        /// <summary>From 1 to Count.</summary>
-        public RDOMail this[long index]
-        {
-            get { return this.List[(int)index - 1]; }
         }
 
         /// <summary>A new item in this folder, stored by its Save().</summary>
