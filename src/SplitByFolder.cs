@@ -12,9 +12,9 @@ namespace BrabeLor
     using System.Windows.Forms;
 
     /// <summary>
-    /// Splits a source store by top-level folder. Instance fields such as folderName, folderSize,
-    /// m_pstName and m_icnt are shared by all pool threads without a lock, so their values only
-    /// reflect whichever thread wrote last.
+    /// Splits a source store by top-level folder. Instance fields such as folderName, m_pstName
+    /// and m_folderName are shared by all pool threads without a lock, so their values only
+    /// reflect whichever thread wrote last. The compare table is changed under m_LockObject.
     /// </summary>
     internal class SplitByFolder
     {
@@ -299,6 +299,7 @@ namespace BrabeLor
             RDOPstStore store = null;
             RDOSession session = null;
             long num = this.m_lngSizeToSplit;
+            long folderSize = 0L;
             try
             {
 
@@ -306,22 +307,22 @@ namespace BrabeLor
                 int itemCnt = 0;
                 Application.DoEvents();
                 this.folderName = folder.Name;
-                // The root job skips the size scan. folderSize then keeps whatever value another
-                // thread last left in it, but the root branch below does not depend on it.
+                // The root job skips the size scan and keeps 0, since the root branch below does
+                // not depend on it. folderSize is this job's own, so other threads cannot change it.
                 if (!state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name))
                 {
-                    this.folderSize = this.determineSize(folder);
+                    folderSize = this.determineSize(folder);
                 }
                 // Sizes are compared in KB. m_lngSizeToSplit is also in KB, since splitFolder
                 // divides message sizes by 1024 in the same way.
-                this.folderSize /= 0x400L;
-                this.folderCounter = this.folderSize;
-                this.m_iFoldCnt++;
+                folderSize /= 0x400L;
+                this.folderCounter = folderSize;
+                Interlocked.Increment(ref this.m_iFoldCnt);
                 this.m_folderName = folder.Name;
 
 
                 // The root job always takes the single-PST branch, whatever the size.
-                if (state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name) || (this.folderSize <= num))
+                if (state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name) || (folderSize <= num))
                 {
                     Application.DoEvents();
                     string defaultStoreName = "PrinoVex_SplitPST_" + folder.Name;
@@ -363,9 +364,12 @@ namespace BrabeLor
                         }
                     }
                  
-                    // Each output PST gets its own int column in the compare table. Columns.Add
-                    // runs outside the lock, and DataTable is not thread-safe.
-                    this.m_objCompareTable.Columns.Add(defaultStoreName, typeof(int));
+                    // Each output PST gets its own int column in the compare table. DataTable is
+                    // not thread-safe, so every change to it takes m_LockObject.
+                    lock (this.m_LockObject)
+                    {
+                        this.m_objCompareTable.Columns.Add(defaultStoreName, typeof(int));
+                    }
                     Application.DoEvents();
                     Application.DoEvents();
                     // Removes the default folders that a newly created store contains, so that
@@ -383,18 +387,21 @@ namespace BrabeLor
                         if (state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name))
                         {
                                 this.copyDemoItems(folder, store.IPMRootFolder, defaultStoreName, true);
-                                DataRow row4 = this.m_objCompareTable.Rows.Find(@"\RootFolder");
-                                if (row4 != null)
+                                lock (this.m_LockObject)
                                 {
-                                    // The root row records the capped count, matching the ten-item
-                                    // trial limit.
-                                    if (folder.Items.Count < 10)
+                                    DataRow row4 = this.m_objCompareTable.Rows.Find(@"\RootFolder");
+                                    if (row4 != null)
                                     {
-                                        row4[defaultStoreName] = folder.Items.Count;
-                                    }
-                                    else
-                                    {
-                                        row4[defaultStoreName] = 10;
+                                        // The root row records the capped count, matching the ten-item
+                                        // trial limit.
+                                        if (folder.Items.Count < 10)
+                                        {
+                                            row4[defaultStoreName] = folder.Items.Count;
+                                        }
+                                        else
+                                        {
+                                            row4[defaultStoreName] = 10;
+                                        }
                                     }
                                 }
                         }
@@ -412,24 +419,36 @@ namespace BrabeLor
                             try
                             {
                                 Application.DoEvents();
-                                DataRow row5 = this.m_objCompareTable.Rows.Find(@"\RootFolder");
-                                if (row5 != null)
-                                {
-                                    // Records the source root count as the copied count, whether
-                                    // or not every CopyTo succeeds.
-                                    row5[defaultStoreName] = state.objSourceStore.IPMRootFolder.Items.Count;
-                                }
                                 if (folder.Items.Count > 0)
                                 {
                                     // Redemption item collections are 1-based, so the loop runs
-                                    // from 1 to Count inclusive.
+                                    // from 1 to Count inclusive. A message that fails to copy is
+                                    // logged and skipped, and the loop goes on with the next one.
                                     for (int i = 1; i <= folder.Items.Count; i++)
                                     {
-                                        ((RDOMail)folder.Items[i]).CopyTo(store.IPMRootFolder);
+                                        try
+                                        {
+                                            ((RDOMail)folder.Items[i]).CopyTo(store.IPMRootFolder);
+                                        }
+                                        catch (Exception exception)
+                                        {
+                                            Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder  --> threadfunc" + exception.StackTrace
+                                              + System.Environment.NewLine + exception.Message);
+                                            continue;
+                                        }
                                         Application.DoEvents();
                                         itemCnt++;
                                         this.folderName = folder.Name;
                                         this.eUpdateItemCount(itemCnt, this.folderName, defaultStoreName + ".pst");
+                                    }
+                                }
+                                lock (this.m_LockObject)
+                                {
+                                    DataRow row5 = this.m_objCompareTable.Rows.Find(@"\RootFolder");
+                                    if (row5 != null)
+                                    {
+                                        // Records the number of root items that were copied.
+                                        row5[defaultStoreName] = itemCnt;
                                     }
                                 }
                             }
@@ -470,7 +489,7 @@ namespace BrabeLor
 
                     this.subFolderList.Clear();
                 }
-                else if (!state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name) && (this.folderSize > num))
+                else if (!state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name) && (folderSize > num))
                 {
                     Application.DoEvents();
                     string str5 = "PrinoVex_SplitPST_" + folder.Name;
@@ -488,7 +507,13 @@ namespace BrabeLor
                     // Starts with the full limit as remaining space, with no PST count yet, and
                     // with createNewPst set, so the first item creates part 1.
                     SplitFolderReturnData new_splitFolderReturnData = new SplitFolderReturnData(num, 0, true, false, null);
-                    this.splitFolder(folder, num, this.m_bIsUnicode, new_splitFolderReturnData, null);
+                    CreatePstReturnData createPstReturnData = this.splitFolder(folder, num, this.m_bIsUnicode, new_splitFolderReturnData, null);
+                    // The last part is still open; it is released with session and store below.
+                    if (createPstReturnData != null)
+                    {
+                        session = createPstReturnData.objRDOTempSession;
+                        store = createPstReturnData.objDestFolderStore;
+                    }
                     if (folder != null)
                     {
                         Marshal.ReleaseComObject(folder);
@@ -498,17 +523,9 @@ namespace BrabeLor
                         Marshal.ReleaseComObject(state.objFolder);
                     }
                 }
-                if (session != null)
-                {
-                    Marshal.ReleaseComObject(session);
-                }
-                if (store != null)
-                {
-                    Marshal.ReleaseComObject(store  );
-                }
                 state = null;
                 // Progress is the share of finished folder jobs. For example, 3 of 5 gives 60%.
-                this.m_icnt++;
+                Interlocked.Increment(ref this.m_icnt);
                 float num4 = (((float)this.m_icnt) / ((float)this.m_itotalNoFolders)) * 100f;
                 this.m_percent = (int)num4;
                 Application.DoEvents();
@@ -521,8 +538,16 @@ namespace BrabeLor
             }
             finally
             {
-                // This runs in finally, so a failed folder still counts down. Otherwise the
-                // splitting thread would wait forever.
+                // This runs in finally, so a failed folder still releases its PST and counts down.
+                // Otherwise the PST would stay open and the splitting thread would wait forever.
+                if (session != null)
+                {
+                    Marshal.ReleaseComObject(session);
+                }
+                if (store != null)
+                {
+                    Marshal.ReleaseComObject(store  );
+                }
                 if (Interlocked.Decrement(ref m_siNumBusy) == 0)
                 {
                     this.folderSingleEvent.Set();
@@ -741,10 +766,10 @@ namespace BrabeLor
                             catch
                             {
                                 // When a direct CopyTo fails, the message is round-tripped through
-                                // a temporary MSG file under the application's Temp folder.
+                                // a temporary MSG file under a Temp folder of this thread's own.
                                 try
                                 {
-                                    string strOutputMeg = Application.StartupPath + "\\Temp";
+                                    string strOutputMeg = Application.StartupPath + "\\Temp" + Thread.CurrentThread.ManagedThreadId;
                                     System.IO.Directory.CreateDirectory(strOutputMeg);
                                     strOutputMeg = strOutputMeg + "\\import.msg";
                                     objrdoMail.SaveAs(strOutputMeg, MsgFormat);
@@ -760,7 +785,7 @@ namespace BrabeLor
                                         f.Delete();
                                     }
 
-                                    strOutputMeg = Application.StartupPath + "\\Temp";
+                                    strOutputMeg = Application.StartupPath + "\\Temp" + Thread.CurrentThread.ManagedThreadId;
                                     // Directory.Delete without recursion succeeds only when the
                                     // Temp folder is empty, which is why the MSG file is deleted
                                     // first.
@@ -787,6 +812,9 @@ namespace BrabeLor
                             // Records the count for the finished part before switching to a new
                             // PST.
                             this.addCountInCompareTable(folder, splitFolderReturnData.folderPSTName);
+                            // The finished part is released before the next one is opened.
+                            Marshal.ReleaseComObject(createPstReturnData.objRDOTempSession);
+                            Marshal.ReleaseComObject(createPstReturnData.objDestFolderStore);
                             splitFolderReturnData.sizeLimit = p_lngSizeLimit;
                             splitFolderReturnData.flag = true;
                             splitFolderReturnData.pstCnt += 1;
@@ -895,10 +923,13 @@ namespace BrabeLor
                         }
                     }
 
-                    DataRow row = this.m_objCompareTable.Rows.Find(str);
-                    if (row != null)
+                    lock (this.m_LockObject)
                     {
-                        row[folderPSTName] = objfolder.Items.Count;
+                        DataRow row = this.m_objCompareTable.Rows.Find(str);
+                        if (row != null)
+                        {
+                            row[folderPSTName] = objfolder.Items.Count;
+                        }
                     }
                 }
             }
@@ -963,7 +994,10 @@ namespace BrabeLor
                 // final name str7, because addCountInCompareTable writes to that column.
                 if (createNewPst)
                 {
-                    this.m_objCompareTable.Columns.Add(str7, typeof(int));
+                    lock (this.m_LockObject)
+                    {
+                        this.m_objCompareTable.Columns.Add(str7, typeof(int));
+                    }
                 }
                 Application.DoEvents();
                 // ret_val keeps defaultStoreName, which is the unsuffixed name, separately from
