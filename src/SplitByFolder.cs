@@ -442,15 +442,9 @@ namespace BrabeLor
                                         this.eUpdateItemCount(itemCnt, this.folderName, defaultStoreName + ".pst");
                                     }
                                 }
-                                lock (this.m_LockObject)
-                                {
-                                    DataRow row5 = this.m_objCompareTable.Rows.Find(@"\RootFolder");
-                                    if (row5 != null)
-                                    {
-                                        // Records the number of root items that were copied.
-                                        row5[defaultStoreName] = itemCnt;
-                                    }
-                                }
+                                // Records the number of root items that were copied: the new
+                                // store's root maps to the \RootFolder row.
+                                this.addCountInCompareTable((RDOFolder2)store.IPMRootFolder, defaultStoreName);
                             }
                             catch (Exception exception)
                             {
