@@ -196,7 +196,7 @@ namespace BrabeLor
                 // Counts one work item per top-level folder plus one for the root folder's own
                 // items. This must match the number of items queued in startSplitByFolder, because
                 // the last threadFunc to decrement it to zero releases the wait.
-                m_siNumBusy = ((RDOFolder)objSourceStore.IPMRootFolder).Folders.Count + 1; 
+                m_siNumBusy = objSourceStore.IPMRootFolder.Folders.Count + 1; 
                 this.destFolderPath = f_destPSTPath;
                 Application.DoEvents();
                 this.startSplitByFolder(objSourceStore, objSourceStore.IPMRootFolder);
@@ -428,7 +428,7 @@ namespace BrabeLor
                                     {
                                         try
                                         {
-                                            ((RDOMail)folder.Items[i]).CopyTo(store.IPMRootFolder);
+                                            folder.Items[i].CopyTo(store.IPMRootFolder);
                                         }
                                         catch (Exception exception)
                                         {
@@ -520,7 +520,7 @@ namespace BrabeLor
                 state = null;
                 // Progress is the share of finished folder jobs. For example, 3 of 5 gives 60%.
                 Interlocked.Increment(ref this.m_icnt);
-                float num4 = (((float)this.m_icnt) / ((float)this.m_itotalNoFolders)) * 100f;
+                float num4 = (float)this.m_icnt / this.m_itotalNoFolders * 100f;
                 this.m_percent = (int)num4;
                 Application.DoEvents();
                 this.percentEvent();
@@ -563,7 +563,7 @@ namespace BrabeLor
             Application.DoEvents();
             for (num2 = 1L; num2 <= folder.Items.Count; num2++)
             {
-                num += ((RDOMail)folder.Items[num2]).Size;
+                num += folder.Items[num2].Size;
             }
             for (num2 = 1L; num2 <= folder.Folders.Count; num2++)
             {
@@ -582,7 +582,7 @@ namespace BrabeLor
         {
             try
             {
-                RDOFolder2 folder = null;
+                RDOFolder folder = null;
                 int num = 0;
                 int num2 = 0;
                 int num3 = 1;
@@ -619,7 +619,7 @@ namespace BrabeLor
                     strFolderName = strFolderName.Replace("%25", "%");
                     strFolderName = strFolderName.Replace("%2F", "/");
                
-                    folder = (RDOFolder2)objParentFolder.Folders.Add(strFolderName, num2);
+                    folder = objParentFolder.Folders.Add(strFolderName, num2);
                 }
                 catch (Exception exception)
                 {
@@ -636,7 +636,7 @@ namespace BrabeLor
                     }
                     num3++;
                     num++;
-                    ((RDOMail)objFolder.Items[i]).CopyTo(folder);
+                    objFolder.Items[i].CopyTo(folder);
                     this.eUpdateItemCount(num, objFolder.Name, strPstName + ".pst");
                 }
                 string name = objFolder.Parent.Name;
@@ -644,7 +644,7 @@ namespace BrabeLor
                 {
                     foreach (RDOFolder folder2 in objFolder.Folders)
                     {
-                        this.copyDemoItems(folder2, (RDOFolder)folder, strPstName, bIsRootFolder);
+                        this.copyDemoItems(folder2, folder, strPstName, bIsRootFolder);
                     }
                 }
             }
@@ -948,7 +948,7 @@ namespace BrabeLor
                 RDOPstStore stor = null;
                 RDOFolder2 fold = null;
                 string name = objFolder.Name;
-                string folderPath = ((RDOFolder2)objFolder).FolderPath;
+                string folderPath = objFolder.FolderPath;
                 folderPath = folderPath.TrimStart(new char[] { '\\' });
                 folderPath = folderPath.Substring(folderPath.IndexOf('\\') + 1);
                 if (folderPath.IndexOf('\\') > 0)
@@ -1045,13 +1045,13 @@ namespace BrabeLor
                     {
                         str = str.Replace("%25", "%");
                         str = str.Replace("%2F", "/");
-                        folder = (RDOFolder)rdoSession.GetFolderFromPath(str);
+                        folder = rdoSession.GetFolderFromPath(str);
                     }
                     catch
                     {
                         if (i == 0)
                         {
-                            folder2 = (RDOFolder)destStore.IPMRootFolder;
+                            folder2 = destStore.IPMRootFolder;
                             folder = folder2;
                           
                         }
@@ -1063,15 +1063,15 @@ namespace BrabeLor
                         switch (rdoSourceFolder.DefaultItemType)
                         {
                             case 1:
-                                folder = (RDOFolder)folder2.Folders.Add(strArray[i], 9);
+                                folder = folder2.Folders.Add(strArray[i], 9);
                                 break;
 
                             case 2:
-                                folder = (RDOFolder)folder2.Folders.Add(strArray[i], 10);
+                                folder = folder2.Folders.Add(strArray[i], 10);
                                 break;
 
                             case 3:
-                                folder = (RDOFolder)folder2.Folders.Add(strArray[i], 13);
+                                folder = folder2.Folders.Add(strArray[i], 13);
                                 break;
                             default:
                                 string folderName = strArray[i].Replace("%2F", "/");
@@ -1080,7 +1080,7 @@ namespace BrabeLor
 
                                 try
                                 {
-                                    folder = (RDOFolder)folder2.Folders.Add(folderName, null);
+                                    folder = folder2.Folders.Add(folderName, null);
                                 }
                                 catch (Exception exception)
                                 {
@@ -1144,7 +1144,7 @@ namespace BrabeLor
                     try
                     {
                         Application.DoEvents();
-                        string str3 = ((RDOFolder2)folder).FolderPath;
+                        string str3 = folder.FolderPath;
                         str3 = str3.TrimStart(new char[] { '\\' });
                         name = folder.Name;
                         // Drops the store segment so the key starts with "\\" and ends with the
