@@ -189,15 +189,13 @@ namespace BrabeLor
                 ThreadDataFol data1 = (ThreadDataFol)Obj;
                 Application.DoEvents();
                 this.m_lngSizeToSplit = data1.m_selSize;
-                string f_destPSTPath = data1.m_destPSTPath;
                 this.m_bIsUnicode = data1.m_bIsUnicode;
                 RDOPstStore objSourceStore = data1.m_objSourceStore;
-                RDOSession rdoSession = data1.m_rdoSession;
                 // Counts one work item per top-level folder plus one for the root folder's own
                 // items. This must match the number of items queued in startSplitByFolder, because
                 // the last threadFunc to decrement it to zero releases the wait.
                 m_siNumBusy = objSourceStore.IPMRootFolder.Folders.Count + 1; 
-                this.destFolderPath = f_destPSTPath;
+                this.destFolderPath = data1.m_destPSTPath;
                 Application.DoEvents();
                 this.startSplitByFolder(objSourceStore, objSourceStore.IPMRootFolder);
 
@@ -333,8 +331,7 @@ namespace BrabeLor
                     defaultStoreName = Regex.Replace(defaultStoreName, "[" + str3 + "]", "_");
                     this.pstName = defaultStoreName;
                     state.parentText = defaultStoreName;
-                    string str4 = null;
-                    str4 = this.destFolderPath + @"\" + defaultStoreName + ".pst";
+                    string str4 = this.destFolderPath + @"\" + defaultStoreName + ".pst";
                     this.m_pstName = this.pstName + ".pst";
                     this.labelEvent();
                     Application.DoEvents();
@@ -492,12 +489,9 @@ namespace BrabeLor
                     str5 = Regex.Replace(str5, "[" + str6 + "]", "_");
                     this.pstName = str5;
                     state.parentText = str5;
-                    string str7 = null;
-                    str7 = this.destFolderPath + @"\" + str5 + ".pst";
                     this.m_pstName = this.pstName + ".pst";
                     this.labelEvent();
                     Application.DoEvents();
-                    RDOFolder subFolder = folder;
                     // Starts with the full limit as remaining space, with no PST count yet, and
                     // with createNewPst set, so the first item creates part 1.
                     SplitFolderReturnData new_splitFolderReturnData = new SplitFolderReturnData(num, 0, true, false, null);
@@ -517,7 +511,6 @@ namespace BrabeLor
                         Marshal.ReleaseComObject(state.objFolder);
                     }
                 }
-                state = null;
                 // Progress is the share of finished folder jobs. For example, 3 of 5 gives 60%.
                 Interlocked.Increment(ref this.m_icnt);
                 float num4 = (float)this.m_icnt / this.m_itotalNoFolders * 100f;
@@ -639,7 +632,6 @@ namespace BrabeLor
                     objFolder.Items[i].CopyTo(folder);
                     this.eUpdateItemCount(num, objFolder.Name, strPstName + ".pst");
                 }
-                string name = objFolder.Parent.Name;
                 if ((objFolder.Folders.Count > 0) && !bIsRootFolder)
                 {
                     foreach (RDOFolder folder2 in objFolder.Folders)
@@ -682,7 +674,6 @@ namespace BrabeLor
             {
                 Application.DoEvents();
                 RDOFolder2 folder = null;
-                RDOPstStore store = null;
                 int num = 0;
                 long num2 = 0L;
                 long num3 = 0L;
@@ -859,10 +850,6 @@ namespace BrabeLor
                 {
                     Marshal.ReleaseComObject(folder);
                 }
-                if (store != null)
-                {
-                    Marshal.ReleaseComObject(store);
-                }
             }
             catch (Exception exception)
             {
@@ -947,7 +934,6 @@ namespace BrabeLor
                 RDOSession rdoSession = null;
                 RDOPstStore stor = null;
                 RDOFolder2 fold = null;
-                string name = objFolder.Name;
                 string folderPath = objFolder.FolderPath;
                 folderPath = folderPath.TrimStart(new char[] { '\\' });
                 folderPath = folderPath.Substring(folderPath.IndexOf('\\') + 1);
@@ -1021,7 +1007,6 @@ namespace BrabeLor
             {
                 Application.DoEvents();
                 string str = @"\\";
-                string[] strArray = null;
                 string str2 = rdoSourceFolder.FolderPath;
                 str2 = str2.TrimStart(new char[] { '\\' });
                 if (str2.IndexOf('\\') < 0)
@@ -1033,7 +1018,7 @@ namespace BrabeLor
                     str2 = str2.Substring(str2.IndexOf('\\'));
                     str2 = destStoreName + str2;
                 }
-                strArray = str2.Split(new char[] { '\\' });
+                string[] strArray = str2.Split(new char[] { '\\' });
                 for (int i = 0; i < strArray.Length; i++)
                 {
                     Application.DoEvents();
@@ -1099,7 +1084,6 @@ namespace BrabeLor
             {
                 Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  findFolder    ->  " + exception2.StackTrace + System.Environment.NewLine + exception2.Message);
             }
-            rdoSourceFolder = null;
             return folder;
         }
 
