@@ -171,9 +171,9 @@ namespace BrabeLor
             {
                 Message.objLogFile.Debug("splitByFolder");
 
-                ThreadDataFol data1 = new ThreadDataFol(f_destPSTPath, f_selSize, f_bIsUnicode, f_objSourceStore, f_rdoSession);
+                ThreadDataFol threadData = new ThreadDataFol(f_destPSTPath, f_selSize, f_bIsUnicode, f_objSourceStore, f_rdoSession);
                 Thread thread = new Thread(new ParameterizedThreadStart(this.threadFolderFunc));
-                thread.Start(data1);
+                thread.Start(threadData);
             }
             catch (Exception exception)
             {
@@ -182,20 +182,20 @@ namespace BrabeLor
             }
         }
 
-        public void threadFolderFunc(object Obj)
+        public void threadFolderFunc(object obj)
         {
             try
             {
-                ThreadDataFol data1 = (ThreadDataFol)Obj;
+                ThreadDataFol threadData = (ThreadDataFol)obj;
                 Application.DoEvents();
-                this.m_lngSizeToSplit = data1.m_selSize;
-                this.m_bIsUnicode = data1.m_bIsUnicode;
-                RDOPstStore objSourceStore = data1.m_objSourceStore;
+                this.m_lngSizeToSplit = threadData.m_selSize;
+                this.m_bIsUnicode = threadData.m_bIsUnicode;
+                RDOPstStore objSourceStore = threadData.m_objSourceStore;
                 // Counts one work item per top-level folder plus one for the root folder's own
                 // items. This must match the number of items queued in startSplitByFolder, because
                 // the last threadFunc to decrement it to zero releases the wait.
                 m_siNumBusy = objSourceStore.IPMRootFolder.Folders.Count + 1; 
-                this.destFolderPath = data1.m_destPSTPath;
+                this.destFolderPath = threadData.m_destPSTPath;
                 Application.DoEvents();
                 this.startSplitByFolder(objSourceStore, objSourceStore.IPMRootFolder);
 
@@ -296,12 +296,12 @@ namespace BrabeLor
             RDOFolder folder = state.objFolder;
             RDOPstStore store = null;
             RDOSession session = null;
-            long num = this.m_lngSizeToSplit;
+            long sizeLimit = this.m_lngSizeToSplit;
             long folderSize = 0L;
             try
             {
 
-                int num2;
+                int suffix;
                 int itemCnt = 0;
                 Application.DoEvents();
                 this.folderName = folder.Name;
@@ -320,43 +320,43 @@ namespace BrabeLor
 
 
                 // The root job always takes the single-PST branch, whatever the size.
-                if (state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name) || (folderSize <= num))
+                if (state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name) || (folderSize <= sizeLimit))
                 {
                     Application.DoEvents();
                     string defaultStoreName = "PrinoVex_SplitPST_" + folder.Name;
                     char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
-                    string str3 = Regex.Escape(new string(invalidFileNameChars));
+                    string invalidChars = Regex.Escape(new string(invalidFileNameChars));
                     // Characters that are invalid in file names become "_", so a folder such as
                     // "A/B" yields "PrinoVex_SplitPST_A_B".
-                    defaultStoreName = Regex.Replace(defaultStoreName, "[" + str3 + "]", "_");
+                    defaultStoreName = Regex.Replace(defaultStoreName, "[" + invalidChars + "]", "_");
                     this.pstName = defaultStoreName;
                     state.parentText = defaultStoreName;
-                    string str4 = this.destFolderPath + @"\" + defaultStoreName + ".pst";
+                    string pstPath = this.destFolderPath + @"\" + defaultStoreName + ".pst";
                     this.m_pstName = this.pstName + ".pst";
                     this.labelEvent();
                     Application.DoEvents();
-                    FileInfo info = new FileInfo(str4);
+                    FileInfo info = new FileInfo(pstPath);
                     // The existence check and the PST creation share a lock, so two threads cannot
                     // pick the same free name. Each try is the base name, state.parentText, plus
                     // its number: "X" becomes "X1", then "X2", and so on.
                     lock (this)
                     {
-                        num2 = 1;
+                        suffix = 1;
                         while (info.Exists)
                         {
-                            defaultStoreName = state.parentText + num2++.ToString();
-                            str4 = this.destFolderPath + @"\" + defaultStoreName + ".pst";
-                            info = new FileInfo(str4);
+                            defaultStoreName = state.parentText + suffix++.ToString();
+                            pstPath = this.destFolderPath + @"\" + defaultStoreName + ".pst";
+                            info = new FileInfo(pstPath);
                         }
                         if (this.m_bIsUnicode)
                         {
                             session = new RDOSessionClass();
-                            store = session.LogonPstStore(str4, PstFormatUnicode, defaultStoreName, null, null);
+                            store = session.LogonPstStore(pstPath, PstFormatUnicode, defaultStoreName, null, null);
                         }
                         else
                         {
                             session = new RDOSessionClass();
-                            store = session.LogonPstStore(str4, PstFormatAnsi, defaultStoreName, null, null);
+                            store = session.LogonPstStore(pstPath, PstFormatAnsi, defaultStoreName, null, null);
 
                         }
                     }
@@ -371,9 +371,9 @@ namespace BrabeLor
                     Application.DoEvents();
                     // Removes the default folders that a newly created store contains, so that
                     // only copied folders remain.
-                    foreach (RDOFolder folder5 in store.IPMRootFolder.Folders)
+                    foreach (RDOFolder defaultFolder in store.IPMRootFolder.Folders)
                     {
-                        folder5.Delete();
+                        defaultFolder.Delete();
                     }
 
                 
@@ -386,18 +386,18 @@ namespace BrabeLor
                                 this.copyDemoItems(folder, store.IPMRootFolder, defaultStoreName, true);
                                 lock (this.m_LockObject)
                                 {
-                                    DataRow row4 = this.m_objCompareTable.Rows.Find(@"\RootFolder");
-                                    if (row4 != null)
+                                    DataRow rootRow = this.m_objCompareTable.Rows.Find(@"\RootFolder");
+                                    if (rootRow != null)
                                     {
                                         // The root row records the capped count, matching the ten-item
                                         // trial limit.
                                         if (folder.Items.Count < 10)
                                         {
-                                            row4[defaultStoreName] = folder.Items.Count;
+                                            rootRow[defaultStoreName] = folder.Items.Count;
                                         }
                                         else
                                         {
-                                            row4[defaultStoreName] = 10;
+                                            rootRow[defaultStoreName] = 10;
                                         }
                                     }
                                 }
@@ -480,22 +480,22 @@ namespace BrabeLor
 
                     this.subFolderList.Clear();
                 }
-                else if (!state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name) && (folderSize > num))
+                else if (!state.objSourceStore.IPMRootFolder.Name.Equals(folder.Name) && (folderSize > sizeLimit))
                 {
                     Application.DoEvents();
-                    string str5 = "PrinoVex_SplitPST_" + folder.Name;
-                    char[] chArray3 = Path.GetInvalidFileNameChars();
-                    string str6 = Regex.Escape(new string(chArray3));
-                    str5 = Regex.Replace(str5, "[" + str6 + "]", "_");
-                    this.pstName = str5;
-                    state.parentText = str5;
+                    string defaultStoreName = "PrinoVex_SplitPST_" + folder.Name;
+                    char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
+                    string invalidChars = Regex.Escape(new string(invalidFileNameChars));
+                    defaultStoreName = Regex.Replace(defaultStoreName, "[" + invalidChars + "]", "_");
+                    this.pstName = defaultStoreName;
+                    state.parentText = defaultStoreName;
                     this.m_pstName = this.pstName + ".pst";
                     this.labelEvent();
                     Application.DoEvents();
                     // Starts with the full limit as remaining space, with no PST count yet, and
                     // with createNewPst set, so the first item creates part 1.
-                    SplitFolderReturnData new_splitFolderReturnData = new SplitFolderReturnData(num, 0, true, false, null);
-                    CreatePstReturnData createPstReturnData = this.splitFolder(folder, num, this.m_bIsUnicode, new_splitFolderReturnData, null);
+                    SplitFolderReturnData splitFolderReturnData = new SplitFolderReturnData(sizeLimit, 0, true, false, null);
+                    CreatePstReturnData createPstReturnData = this.splitFolder(folder, sizeLimit, this.m_bIsUnicode, splitFolderReturnData, null);
                     // The last part is still open; it is released with session and store below.
                     if (createPstReturnData != null)
                     {
@@ -513,8 +513,8 @@ namespace BrabeLor
                 }
                 // Progress is the share of finished folder jobs. For example, 3 of 5 gives 60%.
                 Interlocked.Increment(ref this.m_icnt);
-                float num4 = (float)this.m_icnt / this.m_itotalNoFolders * 100f;
-                this.m_percent = (int)num4;
+                float percentDone = (float)this.m_icnt / this.m_itotalNoFolders * 100f;
+                this.m_percent = (int)percentDone;
                 Application.DoEvents();
                 this.percentEvent();
                 Application.DoEvents();
