@@ -551,19 +551,19 @@ namespace BrabeLor
         /// </summary>
         public long determineSize(RDOFolder folder)
         {
-            long num2;
-            long num = 0L;
+            long i;
+            long size = 0L;
             Application.DoEvents();
-            for (num2 = 1L; num2 <= folder.Items.Count; num2++)
+            for (i = 1L; i <= folder.Items.Count; i++)
             {
-                num += folder.Items[num2].Size;
+                size += folder.Items[i].Size;
             }
-            for (num2 = 1L; num2 <= folder.Folders.Count; num2++)
+            for (i = 1L; i <= folder.Folders.Count; i++)
             {
-                num += this.determineSize(folder.Folders[num2]);
+                size += this.determineSize(folder.Folders[i]);
             }
-            this.pstSize += num;
-            return num;
+            this.pstSize += size;
+            return size;
         }
 
         /// <summary>
@@ -575,34 +575,34 @@ namespace BrabeLor
         {
             try
             {
-                RDOFolder folder = null;
-                int num = 0;
-                int num2 = 0;
+                RDOFolder destFolder = null;
+                int itemCnt = 0;
+                int folderType = 0;
                 int num3 = 1;
                 string strFolderName = "";
                 if (objFolder.DefaultItemType == 2)
                 {
-                    num2 = 10;
+                    folderType = 10;
                 }
                 if (objFolder.DefaultItemType == 3)
                 {
-                    num2 = 13;
+                    folderType = 13;
                 }
                 if (objFolder.DefaultItemType == 4)
                 {
-                    num2 = 11;
+                    folderType = 11;
                 }
                 if (objFolder.DefaultItemType == 5)
                 {
-                    num2 = 12;
+                    folderType = 12;
                 }
                 if (objFolder.DefaultItemType == 1)
                 {
-                    num2 = 9;
+                    folderType = 9;
                 }
                 if (objFolder.DefaultItemType == 0)
                 {
-                    num2 = 6;
+                    folderType = 6;
                 }
                 try
                 {
@@ -612,7 +612,7 @@ namespace BrabeLor
                     strFolderName = strFolderName.Replace("%25", "%");
                     strFolderName = strFolderName.Replace("%2F", "/");
                
-                    folder = objParentFolder.Folders.Add(strFolderName, num2);
+                    destFolder = objParentFolder.Folders.Add(strFolderName, folderType);
                 }
                 catch (Exception exception)
                 {
@@ -628,15 +628,15 @@ namespace BrabeLor
                         break;
                     }
                     num3++;
-                    num++;
-                    objFolder.Items[i].CopyTo(folder);
-                    this.eUpdateItemCount(num, objFolder.Name, strPstName + ".pst");
+                    itemCnt++;
+                    objFolder.Items[i].CopyTo(destFolder);
+                    this.eUpdateItemCount(itemCnt, objFolder.Name, strPstName + ".pst");
                 }
                 if ((objFolder.Folders.Count > 0) && !bIsRootFolder)
                 {
-                    foreach (RDOFolder folder2 in objFolder.Folders)
+                    foreach (RDOFolder subFolder in objFolder.Folders)
                     {
-                        this.copyDemoItems(folder2, folder, strPstName, bIsRootFolder);
+                        this.copyDemoItems(subFolder, destFolder, strPstName, bIsRootFolder);
                     }
                 }
             }
@@ -673,17 +673,17 @@ namespace BrabeLor
             try
             {
                 Application.DoEvents();
-                RDOFolder2 folder = null;
-                int num = 0;
-                long num2 = 0L;
-                long num3 = 0L;
+                RDOFolder2 destFolder = null;
+                int itemCnt = 0;
+                long i = 0L;
+                long mailSize = 0L;
                 int num4 = 1;
                 Application.DoEvents();
                 #region mails iterator
                 if ((objFolder.Items.Count) != 0L)
                 {
 
-                    for (num2 = 1L; num2 <= objFolder.Items.Count; num2++)
+                    for (i = 1L; i <= objFolder.Items.Count; i++)
                     {
                          Application.DoEvents();
                         if (Message.IsDemoVersion && (num4 > 10))
@@ -709,43 +709,43 @@ namespace BrabeLor
                                 createPstReturnData = this.createPST(objFolder, splitFolderReturnData.pstCnt, p_bIsUnicode, splitFolderReturnData.createNewPst);
                                 splitFolderReturnData.folderPSTName = createPstReturnData.folderPSTName;
                                 splitFolderReturnData.createNewPst = false;
-                                folder = createPstReturnData.objDestFolder;
+                                destFolder = createPstReturnData.objDestFolder;
                             }
                             else
                             {
-                                folder = (RDOFolder2)this.findFolder(createPstReturnData.objRDOTempSession, createPstReturnData.objDestFolderStore, (RDOFolder2)objFolder, createPstReturnData.objDestFolderStore.Name);
+                                destFolder = (RDOFolder2)this.findFolder(createPstReturnData.objRDOTempSession, createPstReturnData.objDestFolderStore, (RDOFolder2)objFolder, createPstReturnData.objDestFolderStore.Name);
                             }
                         }
-                        num++;
+                        itemCnt++;
                         this.folderName = objFolder.Name;
-                        this.eUpdateItemCount(num, this.folderName, createPstReturnData.folderPSTName);
+                        this.eUpdateItemCount(itemCnt, this.folderName, createPstReturnData.folderPSTName);
                      
                         if (splitFolderReturnData.flag && splitFolderReturnData.createNewPst)
                         {
-                            folder = (RDOFolder2)this.findFolder(createPstReturnData.objRDOTempSession, createPstReturnData.objDestFolderStore, (RDOFolder2)objFolder, createPstReturnData.objDestFolderStore.Name);
+                            destFolder = (RDOFolder2)this.findFolder(createPstReturnData.objRDOTempSession, createPstReturnData.objDestFolderStore, (RDOFolder2)objFolder, createPstReturnData.objDestFolderStore.Name);
                         }
-                        RDOMail objrdoMail = objFolder.Items[num2];
-                        num3 = objrdoMail.Size;
-                        num3 /= 0x400L;
+                        RDOMail objrdoMail = objFolder.Items[i];
+                        mailSize = objrdoMail.Size;
+                        mailSize /= 0x400L;
                         Application.DoEvents();
                         // A single message larger than the whole limit can never fit. It is
                         // skipped with a warning, and sizeLimit is left unchanged. The MB figure
                         // is KB divided by 1024 and is truncated.
-                        if (num3 > p_lngSizeLimit)
+                        if (mailSize > p_lngSizeLimit)
                         {
                             lock (this)
                             {
-                                string text1 = "Found Mail Size is " + (num3 / 0x400L) + " MB.\nFolder Name is " + objFolder.Name + "\nWhich is more than the specified PST size.\nSplit PST will ignore this mail and will continue split.";
-                                Util.ShowAlert("PrinoVex", "PrinoVex Split PST", text1, Choice.OK, IconType.Error);
-                                Message.objLogFile.Info(text1);
+                                string text = "Found Mail Size is " + (mailSize / 0x400L) + " MB.\nFolder Name is " + objFolder.Name + "\nWhich is more than the specified PST size.\nSplit PST will ignore this mail and will continue split.";
+                                Util.ShowAlert("PrinoVex", "PrinoVex Split PST", text, Choice.OK, IconType.Error);
+                                Message.objLogFile.Info(text);
                             }
                         }
-                        else if (num3 <= splitFolderReturnData.sizeLimit)
+                        else if (mailSize <= splitFolderReturnData.sizeLimit)
                         {
                             // Fits in the remaining space of the current PST.
                             try
                             {
-                                objrdoMail.CopyTo(folder);
+                                objrdoMail.CopyTo(destFolder);
                                 
                             }
                             catch
@@ -754,27 +754,27 @@ namespace BrabeLor
                                 // a temporary MSG file under a Temp folder of this thread's own.
                                 try
                                 {
-                                    string strOutputMeg = Application.StartupPath + "\\Temp" + Thread.CurrentThread.ManagedThreadId;
-                                    System.IO.Directory.CreateDirectory(strOutputMeg);
-                                    strOutputMeg = strOutputMeg + "\\import.msg";
-                                    objrdoMail.SaveAs(strOutputMeg, MsgFormat);
+                                    string strOutputMsg = Application.StartupPath + "\\Temp" + Thread.CurrentThread.ManagedThreadId;
+                                    System.IO.Directory.CreateDirectory(strOutputMsg);
+                                    strOutputMsg = strOutputMsg + "\\import.msg";
+                                    objrdoMail.SaveAs(strOutputMsg, MsgFormat);
 
-                                    RDOMail objMail = folder.Items.Add(folder.DefaultItemType);
+                                    RDOMail objMail = destFolder.Items.Add(destFolder.DefaultItemType);
 
-                                    objMail.Import(strOutputMeg, MsgFormat);
+                                    objMail.Import(strOutputMsg, MsgFormat);
                                     objMail.Save();
 
-                                    FileInfo f = new FileInfo(strOutputMeg);
+                                    FileInfo f = new FileInfo(strOutputMsg);
                                     if (f.Exists)
                                     {
                                         f.Delete();
                                     }
 
-                                    strOutputMeg = Application.StartupPath + "\\Temp" + Thread.CurrentThread.ManagedThreadId;
+                                    strOutputMsg = Application.StartupPath + "\\Temp" + Thread.CurrentThread.ManagedThreadId;
                                     // Directory.Delete without recursion succeeds only when the
                                     // Temp folder is empty, which is why the MSG file is deleted
                                     // first.
-                                    System.IO.Directory.Delete(strOutputMeg);
+                                    System.IO.Directory.Delete(strOutputMsg);
 
                                 }
                                 catch (Exception e)
@@ -788,7 +788,7 @@ namespace BrabeLor
                             }
                             // For example, with a limit of 1000 KB and messages of 300 KB and 500
                             // KB, 200 KB remain, and a following 250 KB message opens a new part.
-                            splitFolderReturnData.sizeLimit -= num3;
+                            splitFolderReturnData.sizeLimit -= mailSize;
                         }
                         else
                         {
@@ -796,7 +796,7 @@ namespace BrabeLor
                             Application.DoEvents();
                             // Records the count for the finished part before switching to a new
                             // PST.
-                            this.addCountInCompareTable(folder, splitFolderReturnData.folderPSTName);
+                            this.addCountInCompareTable(destFolder, splitFolderReturnData.folderPSTName);
                             // The finished part is released before the next one is opened.
                             Marshal.ReleaseComObject(createPstReturnData.objRDOTempSession);
                             Marshal.ReleaseComObject(createPstReturnData.objDestFolderStore);
@@ -806,33 +806,33 @@ namespace BrabeLor
                             createPstReturnData = this.createPST(objFolder, splitFolderReturnData.pstCnt, p_bIsUnicode, true);
                             splitFolderReturnData.createNewPst = false;
                             splitFolderReturnData.folderPSTName = createPstReturnData.folderPSTName;
-                            folder = createPstReturnData.objDestFolder;
+                            destFolder = createPstReturnData.objDestFolder;
                             Application.DoEvents();
                             // The message that triggered the new part is copied into it when it
                             // fits. After the oversize check above, it always fits a fresh limit.
-                            if (num3 <= splitFolderReturnData.sizeLimit)
+                            if (mailSize <= splitFolderReturnData.sizeLimit)
                             {
-                                objFolder.Items[num2].CopyTo(folder);
-                                splitFolderReturnData.sizeLimit -= num3;
+                                objFolder.Items[i].CopyTo(destFolder);
+                                splitFolderReturnData.sizeLimit -= mailSize;
                             }
                         }
                     }
                 }
                 #endregion
-                // Records the final count for this folder in the PST it ended in. folder is null
+                // Records the final count for this folder in the PST it ended in. destFolder is null
                 // when the folder had no items, and addCountInCompareTable ignores null.
-                this.addCountInCompareTable(folder, splitFolderReturnData.folderPSTName);
+                this.addCountInCompareTable(destFolder, splitFolderReturnData.folderPSTName);
                 if (objFolder.Folders.Count > 0)
                 {
-                    foreach (RDOFolder folder3 in objFolder.Folders)
+                    foreach (RDOFolder subFolder in objFolder.Folders)
                     {
                         Application.DoEvents();
                         splitFolderReturnData.flag = false;                       
-                        createPstReturnData = this.splitFolder(folder3, p_lngSizeLimit, p_bIsUnicode, splitFolderReturnData, createPstReturnData);
+                        createPstReturnData = this.splitFolder(subFolder, p_lngSizeLimit, p_bIsUnicode, splitFolderReturnData, createPstReturnData);
                         
-                        if (folder3 != null )
+                        if (subFolder != null )
                         {
-                            Marshal.ReleaseComObject(folder3);
+                            Marshal.ReleaseComObject(subFolder);
                         }
                     }
                   
@@ -846,9 +846,9 @@ namespace BrabeLor
                     Marshal.ReleaseComObject(objFolder);
                 }
                
-                if (folder != null)
+                if (destFolder != null)
                 {
-                    Marshal.ReleaseComObject(folder);
+                    Marshal.ReleaseComObject(destFolder);
                 }
             }
             catch (Exception exception)
