@@ -871,42 +871,42 @@ namespace BrabeLor
                 if (objfolder != null)
                 {
                     Application.DoEvents();
-                    string str = objfolder.FolderPath;
-                    str = str.TrimStart(new char[] { '\\' });
-                    if (str.IndexOf('\\') > 0)
+                    string folderPath = objfolder.FolderPath;
+                    folderPath = folderPath.TrimStart(new char[] { '\\' });
+                    if (folderPath.IndexOf('\\') > 0)
                     {
-                        str = str.Substring(str.IndexOf('\\'));
-                        str = "\\\\" + str;
-                        str = str.Substring(0, str.LastIndexOf("\\"));
-                        str += @"\" + objfolder.Name;
+                        folderPath = folderPath.Substring(folderPath.IndexOf('\\'));
+                        folderPath = "\\\\" + folderPath;
+                        folderPath = folderPath.Substring(0, folderPath.LastIndexOf("\\"));
+                        folderPath += @"\" + objfolder.Name;
 
                     }
                     else
                     {
-                        str = @"\RootFolder";
+                        folderPath = @"\RootFolder";
                     }
-                    if (str != string.Empty)
+                    if (folderPath != string.Empty)
                     {
                         // These test the literal two characters backslash and n, not a newline,
                         // because they are verbatim strings. This mirrors addCompareTableColumns
                         // so the keys stay identical.
-                        if (str.Contains(@"\n"))
+                        if (folderPath.Contains(@"\n"))
                         {
-                            str = str.Replace(@"\n", "_");
+                            folderPath = folderPath.Replace(@"\n", "_");
                         }
-                        if (str.Contains(","))
+                        if (folderPath.Contains(","))
                         {
-                            str = str.Replace(",", "_");
+                            folderPath = folderPath.Replace(",", "_");
                         }
-                        if (str.Contains(@"\r\n"))
+                        if (folderPath.Contains(@"\r\n"))
                         {
-                            str = str.Replace(@"\r\n", "_");
+                            folderPath = folderPath.Replace(@"\r\n", "_");
                         }
                     }
 
                     lock (this.m_LockObject)
                     {
-                        DataRow row = this.m_objCompareTable.Rows.Find(str);
+                        DataRow row = this.m_objCompareTable.Rows.Find(folderPath);
                         if (row != null)
                         {
                             row[folderPSTName] = objfolder.Items.Count;
@@ -932,58 +932,58 @@ namespace BrabeLor
             {
                 Application.DoEvents();
                 RDOSession rdoSession = null;
-                RDOPstStore stor = null;
-                RDOFolder2 fold = null;
-                string folderPath = objFolder.FolderPath;
-                folderPath = folderPath.TrimStart(new char[] { '\\' });
-                folderPath = folderPath.Substring(folderPath.IndexOf('\\') + 1);
-                if (folderPath.IndexOf('\\') > 0)
+                RDOPstStore store = null;
+                RDOFolder2 destFolder = null;
+                string topFolderName = objFolder.FolderPath;
+                topFolderName = topFolderName.TrimStart(new char[] { '\\' });
+                topFolderName = topFolderName.Substring(topFolderName.IndexOf('\\') + 1);
+                if (topFolderName.IndexOf('\\') > 0)
                 {
-                    folderPath = folderPath.Substring(0, folderPath.IndexOf('\\'));
+                    topFolderName = topFolderName.Substring(0, topFolderName.IndexOf('\\'));
                 }
-                string str7 = "PrinoVex_SplitPST_" + folderPath + "_" + p_iPSTCnt.ToString();
-                string defaultStoreName = str7;
-                string path = this.destFolderPath + @"\" + str7 + ".pst";
+                string storeName = "PrinoVex_SplitPST_" + topFolderName + "_" + p_iPSTCnt.ToString();
+                string defaultStoreName = storeName;
+                string path = this.destFolderPath + @"\" + storeName + ".pst";
                 FileInfo info = new FileInfo(path);
                 lock (this)
                 {
-                    int num = 1;
+                    int suffix = 1;
                     // When the name is taken, the fallback is "Split_<folder>_<n>", with n
                     // counting up from 1, rather than another PrinoVex prefix.
                     if (createNewPst)
                     {
                         while (info.Exists)
                         {
-                            str7 = "Split_" + folderPath + "_" + num++.ToString();
-                            path = this.destFolderPath + @"\" + str7 + ".pst";
+                            storeName = "Split_" + topFolderName + "_" + suffix++.ToString();
+                            path = this.destFolderPath + @"\" + storeName + ".pst";
                             info = new FileInfo(path);
                         }
                     }
                     if (p_bIsUnicode)
                     {
                         rdoSession = new RDOSessionClass();
-                        stor = rdoSession.LogonPstStore(path, PstFormatUnicode, str7, null, null);
+                        store = rdoSession.LogonPstStore(path, PstFormatUnicode, storeName, null, null);
                     }
                     else
                     {
                         rdoSession = new RDOSessionClass();
-                        stor = rdoSession.LogonPstStore(path, PstFormatAnsi, str7, null, null);
+                        store = rdoSession.LogonPstStore(path, PstFormatAnsi, storeName, null, null);
                     }
                 }
                 // Adds a compare column only for parts that were newly named. This must use the
-                // final name str7, because addCountInCompareTable writes to that column.
+                // final name storeName, because addCountInCompareTable writes to that column.
                 if (createNewPst)
                 {
                     lock (this.m_LockObject)
                     {
-                        this.m_objCompareTable.Columns.Add(str7, typeof(int));
+                        this.m_objCompareTable.Columns.Add(storeName, typeof(int));
                     }
                 }
                 Application.DoEvents();
-                // ret_val keeps defaultStoreName, which is the unsuffixed name, separately from
-                // str7, which is the actual file name.
-                fold = (RDOFolder2)this.findFolder(rdoSession, stor, (RDOFolder2)objFolder, str7);
-                ret_val = new CreatePstReturnData(rdoSession, stor, defaultStoreName, fold, str7);
+                // ret_val is handed defaultStoreName, the unsuffixed name, and storeName, the
+                // actual file name, which it keeps as folderPSTName.
+                destFolder = (RDOFolder2)this.findFolder(rdoSession, store, (RDOFolder2)objFolder, storeName);
+                ret_val = new CreatePstReturnData(rdoSession, store, defaultStoreName, destFolder, storeName);
             }
             catch (Exception exception)
             {
@@ -1002,42 +1002,42 @@ namespace BrabeLor
         internal RDOFolder findFolder(RDOSession rdoSession, RDOPstStore destStore, RDOFolder2 rdoSourceFolder, string destStoreName)
         {
             RDOFolder folder = null;
-            RDOFolder folder2 = null;
+            RDOFolder parentFolder = null;
             try
             {
                 Application.DoEvents();
-                string str = @"\\";
-                string str2 = rdoSourceFolder.FolderPath;
-                str2 = str2.TrimStart(new char[] { '\\' });
-                if (str2.IndexOf('\\') < 0)
+                string path = @"\\";
+                string destPath = rdoSourceFolder.FolderPath;
+                destPath = destPath.TrimStart(new char[] { '\\' });
+                if (destPath.IndexOf('\\') < 0)
                 {
-                    str2 = destStoreName;
+                    destPath = destStoreName;
                 }
                 else
                 {
-                    str2 = str2.Substring(str2.IndexOf('\\'));
-                    str2 = destStoreName + str2;
+                    destPath = destPath.Substring(destPath.IndexOf('\\'));
+                    destPath = destStoreName + destPath;
                 }
-                string[] strArray = str2.Split(new char[] { '\\' });
-                for (int i = 0; i < strArray.Length; i++)
+                string[] segments = destPath.Split(new char[] { '\\' });
+                for (int i = 0; i < segments.Length; i++)
                 {
                     Application.DoEvents();
                     folder = null;
                     // Builds a full "\\Store\A\B\" path for GetFolderFromPath, one segment deeper
                     // on each pass.
-                    str = str + strArray[i] + @"\";
+                    path = path + segments[i] + @"\";
                     try
                     {
-                        str = str.Replace("%25", "%");
-                        str = str.Replace("%2F", "/");
-                        folder = rdoSession.GetFolderFromPath(str);
+                        path = path.Replace("%25", "%");
+                        path = path.Replace("%2F", "/");
+                        folder = rdoSession.GetFolderFromPath(path);
                     }
                     catch
                     {
                         if (i == 0)
                         {
-                            folder2 = destStore.IPMRootFolder;
-                            folder = folder2;
+                            parentFolder = destStore.IPMRootFolder;
+                            folder = parentFolder;
                           
                         }
                     }
@@ -1048,24 +1048,24 @@ namespace BrabeLor
                         switch (rdoSourceFolder.DefaultItemType)
                         {
                             case 1:
-                                folder = folder2.Folders.Add(strArray[i], 9);
+                                folder = parentFolder.Folders.Add(segments[i], 9);
                                 break;
 
                             case 2:
-                                folder = folder2.Folders.Add(strArray[i], 10);
+                                folder = parentFolder.Folders.Add(segments[i], 10);
                                 break;
 
                             case 3:
-                                folder = folder2.Folders.Add(strArray[i], 13);
+                                folder = parentFolder.Folders.Add(segments[i], 13);
                                 break;
                             default:
-                                string folderName = strArray[i].Replace("%2F", "/");
+                                string folderName = segments[i].Replace("%2F", "/");
                                 folderName = folderName.Replace("%25", "%");
                                 folderName = folderName.Replace("%5C", @"\");
 
                                 try
                                 {
-                                    folder = folder2.Folders.Add(folderName, null);
+                                    folder = parentFolder.Folders.Add(folderName, null);
                                 }
                                 catch (Exception exception)
                                 {
@@ -1076,7 +1076,7 @@ namespace BrabeLor
                     }
                     if (folder != null)
                     {
-                        folder2 = folder;
+                        parentFolder = folder;
                     }
                 }
             }
@@ -1096,20 +1096,20 @@ namespace BrabeLor
         /// primary key, and a "Source PST" count column, plus one row per folder. The root's own
         /// items go in the fixed row \RootFolder.
         /// </summary>
-        public void InitialiseDatatable(RDOFolder rootFolder, DataTable m_objCompareTable)
+        public void InitialiseDatatable(RDOFolder rootFolder, DataTable compareTable)
         {
             try
             {
                 Application.DoEvents();
-                m_objCompareTable.Columns.Add("FolderName", typeof(string));
-                m_objCompareTable.Columns.Add("FolderPath", typeof(string));
-                m_objCompareTable.Columns.Add("Source PST", typeof(int));
-                m_objCompareTable.Rows.Add(new object[] { "RootFolder", @"\RootFolder", rootFolder.Items.Count });
+                compareTable.Columns.Add("FolderName", typeof(string));
+                compareTable.Columns.Add("FolderPath", typeof(string));
+                compareTable.Columns.Add("Source PST", typeof(int));
+                compareTable.Rows.Add(new object[] { "RootFolder", @"\RootFolder", rootFolder.Items.Count });
                 DataColumn[] columns = new DataColumn[1];
-                columns[0] = m_objCompareTable.Columns[1];
-                m_objCompareTable.PrimaryKey = columns;
+                columns[0] = compareTable.Columns[1];
+                compareTable.PrimaryKey = columns;
                 Application.DoEvents();
-                this.addCompareTableColumns(rootFolder, ref m_objCompareTable);
+                this.addCompareTableColumns(rootFolder, ref compareTable);
             }
             catch (Exception exception)
             {
@@ -1117,28 +1117,26 @@ namespace BrabeLor
             }
         }
 
-        private void addCompareTableColumns(RDOFolder f_objFolder, ref DataTable m_objCompareTable)
+        private void addCompareTableColumns(RDOFolder f_objFolder, ref DataTable compareTable)
         {
             try
             {
                 string name;
-                string folderPath;
                 foreach (RDOFolder folder in f_objFolder.Folders)
                 {
                     try
                     {
                         Application.DoEvents();
-                        string str3 = folder.FolderPath;
-                        str3 = str3.TrimStart(new char[] { '\\' });
+                        string folderPath = folder.FolderPath;
+                        folderPath = folderPath.TrimStart(new char[] { '\\' });
                         name = folder.Name;
                         // Drops the store segment so the key starts with "\\" and ends with the
                         // folder name. For example, "\\Store\Inbox\Sub" becomes "\\\Inbox\Sub".
                         // addCountInCompareTable must build keys the same way.
-                        str3 = str3.Substring(str3.IndexOf('\\'));
-                        str3 = "\\\\" + str3;
-                        str3 = str3.Substring(0, str3.LastIndexOf("\\"));
-                        str3 += @"\" + folder.Name;
-                        folderPath = str3;
+                        folderPath = folderPath.Substring(folderPath.IndexOf('\\'));
+                        folderPath = "\\\\" + folderPath;
+                        folderPath = folderPath.Substring(0, folderPath.LastIndexOf("\\"));
+                        folderPath += @"\" + folder.Name;
                         if (name != string.Empty)
                         {
                             if (name.Contains(@"\n"))
@@ -1172,7 +1170,7 @@ namespace BrabeLor
                         Application.DoEvents();
                         // A duplicate path breaks the primary key and throws. The inner catch logs
                         // it and skips that row, but its subfolders are still visited.
-                        m_objCompareTable.Rows.Add(new object[] { name, folderPath, folder.Items.Count });
+                        compareTable.Rows.Add(new object[] { name, folderPath, folder.Items.Count });
                     }
                     catch (Exception exception)
                     {
@@ -1180,7 +1178,7 @@ namespace BrabeLor
                     }
                     if (folder.Folders.Count > 0)
                     {
-                        this.addCompareTableColumns(folder, ref m_objCompareTable);
+                        this.addCompareTableColumns(folder, ref compareTable);
                         if (folder != null)
                         {
                             Marshal.ReleaseComObject(folder);
