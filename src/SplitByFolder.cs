@@ -108,7 +108,7 @@ namespace BrabeLor
             this.m_UtilFunctionControl = new UtilFunctions();
             this.percentEvent += new PercentIncrement(this.updateProgressBarValue);
             this.labelEvent += new LabelUpdate(this.updateLabels);
-            this.hideProgressBarEvent += new OnHideProgressBar(this.SplitBySize_hideProgressBarEvent);
+            this.hideProgressBarEvent += new OnHideProgressBar(this.SplitByFolder_hideProgressBarEvent);
 
             this.itemCntByDateEvent += new UpdateItemCountByDate(this.incrementItemCountByDate);
             this.eUpdateItemCount += new UpdateItemCount(this.SplitByFolder_eUpdateItemCount);
@@ -124,7 +124,7 @@ namespace BrabeLor
             this.SplitStatusControl.UpdateItemCntByDate(itemCnt, folderName, pstName);
         }
 
-        private void SplitBySize_hideProgressBarEvent()
+        private void SplitByFolder_hideProgressBarEvent()
         {
             try
             {
@@ -132,7 +132,7 @@ namespace BrabeLor
             }
             catch (Exception exception)
             {
-                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitBySize    ->  SplitBySize_hideProgressBarEvent    ->  " + exception.StackTrace + System.Environment.NewLine + exception.Message);
+                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  SplitByFolder_hideProgressBarEvent    ->  " + exception.StackTrace + System.Environment.NewLine + exception.Message);
             }
         }
 
@@ -147,7 +147,7 @@ namespace BrabeLor
             }
             catch (Exception exception)
             {
-                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitBySize    ->  updateProgressBarValue    ->  " + exception.StackTrace + System.Environment.NewLine + exception.Message);
+                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  updateProgressBarValue    ->  " + exception.StackTrace + System.Environment.NewLine + exception.Message);
             }
         }
 
@@ -159,7 +159,7 @@ namespace BrabeLor
             }
             catch (Exception exception)
             {
-                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitBySize    ->  updateLabels    ->  " + exception.StackTrace + System.Environment.NewLine + exception.Message);
+                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  updateLabels    ->  " + exception.StackTrace + System.Environment.NewLine + exception.Message);
             }
         }
 
