@@ -1080,9 +1080,9 @@ namespace BrabeLor
                     }
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  findFolder    ->  " + exception2.StackTrace + System.Environment.NewLine + exception2.Message);
+                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  findFolder    ->  " + exception.StackTrace + System.Environment.NewLine + exception.Message);
             }
             return folder;
         }
@@ -1186,9 +1186,9 @@ namespace BrabeLor
                     }
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  addCompareTableColumns    ->  " + exception2.StackTrace + System.Environment.NewLine + exception2.Message);
+                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  addCompareTableColumns    ->  " + exception.StackTrace + System.Environment.NewLine + exception.Message);
             }
         }
 
